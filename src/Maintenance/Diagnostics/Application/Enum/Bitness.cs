@@ -1,0 +1,8 @@
+namespace Maintenance.Diagnostics.Application.Enum
+{
+    public enum Bitness
+    {
+        X86,
+        X64
+    }
+}

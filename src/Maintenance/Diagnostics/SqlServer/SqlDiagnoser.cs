@@ -1,0 +1,114 @@
+using Maintenance.Diagnostics.Application;
+using Microsoft.SqlServer.Management.Common;
+using Microsoft.SqlServer.Management.Smo;
+using Microsoft.Win32;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Sql;
+using System.Data.SqlClient;
+using System.Linq;
+using System.ServiceProcess;
+
+namespace Maintenance.Diagnostics.SqlServer
+{
+    public class SqlDiagnoser
+    {
+        public static DataTable GetSqlInstances()
+        {
+            AppDiagnoser.SetServiceAutoStart("SQLBrowser");
+
+            AppDiagnoser.StartService("SQLBrowser");
+
+            SqlDataSourceEnumerator instance = SqlDataSourceEnumerator.Instance;
+
+            DataTable dataSources = instance.GetDataSources();
+
+            return dataSources;
+        }
+
+        public static List<string> GetSqlDatabases()
+        {
+            List<string> databaseList = new List<string>();
+
+            using (SqlConnection connection = new SqlConnection(
+                        "Data Source=.\\EVVEVIK;User Id=sa;Password=<password>"))
+            {
+                Server server = new Server(new ServerConnection(connection));
+                databaseList.AddRange(server.Databases.Cast<Database>().Select(d => d.Name).ToArray());
+            }
+            return databaseList;
+        }
+
+        public static DatabaseState GetSqlDatabaseStatus(string sqlDatabase)
+        {
+            DatabaseState dbStatus = DatabaseState.ONLINE;
+            using (SqlConnection sqlConnection = new SqlConnection(
+                    "Data Source=.\\EVVEVIK;User Id=sa;Password=<password>"))
+            {
+                SqlCommand sqlCommand = new SqlCommand("SELECT DATABASEPROPERTYEX (@databaseName, N'STATUS') AS N'Status'", sqlConnection);
+                sqlCommand.Parameters.AddWithValue("@databaseName", (object)sqlDatabase ?? DBNull.Value);
+                try
+                {
+                    sqlCommand.Connection.Open();
+                    SqlDataReader dataReader = sqlCommand.ExecuteReader();
+
+                    if (dataReader.HasRows)
+                    {
+                        while (dataReader.Read())
+                        {
+                            string status = dataReader.GetString(0);
+                            dbStatus = (DatabaseState)Enum.Parse(typeof(DatabaseState), status);
+                        }
+                    }
+                }
+                catch (SqlException ex)
+                {
+                    Console.WriteLine(ex);
+                }
+                finally
+                {
+                    sqlCommand.Connection.Close();
+                }
+            }
+            return dbStatus;
+        }
+
+        public static bool IsSqlInstalled()
+        {
+            RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server");
+
+            return registryKey != null;
+        }
+
+        public static bool IsSqlVersionCorrect()
+        {
+            try
+            {
+                using (SqlConnection connection = new SqlConnection(
+                        "Data Source=.\\EVVEVIK;User Id=sa;Password=<password>"))
+                {
+                    Server server = new Server(new ServerConnection(connection));
+                    Version mssqlserverVersion = server.Information.Version;
+
+                    return mssqlserverVersion.Major == 10 && mssqlserverVersion.Minor == 50 && mssqlserverVersion.Build >= 1600;
+                }
+            }
+            catch (ConnectionFailureException)
+            {
+                return false;
+            }
+        }
+    }
+
+    public enum DatabaseState
+    {
+        ONLINE,
+        OFFLINE,
+        RESTORING,
+        RECOVERING,
+        RECOVERYPPENDING,
+        SUSPECT,
+        EMERGENCY
+    }
+}

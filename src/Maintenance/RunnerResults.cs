@@ -1,0 +1,7 @@
+namespace Maintenance
+{
+    public class RunnerResults
+    {
+        public bool IsChecksumValid { get; set; }
+    }
+}
