@@ -1,0 +1,57 @@
+using System;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Maintenance.Tests
+{
+    /// <summary>
+    /// Runs the SQL Server stand-in (stubs/SqlServer) as instance EVVEVIK over a catalog of its own:
+    /// UserData, DataStore (SUSPECT) and AMOwnColorBank
+    /// </summary>
+    public class SqlServerFixture : IDisposable
+    {
+        private readonly Process server;
+
+        public SqlServerFixture()
+        {
+            TestRegistry.Use();
+            SqlConnection.ClearAllPools();
+            Folder = Path.Combine(Path.GetTempPath(), "maintenance-tests-sql-" + Guid.NewGuid());
+            Directory.CreateDirectory(Folder);
+            foreach (string database in new[] { "UserData", "DataStore", "AMOwnColorBank" })
+            {
+                File.WriteAllText(DataFile(database), database + " data");
+                File.AppendAllText(Path.Combine(Folder, "catalog.txt"), string.Join("\t", database, database == "DataStore" ? "SUSPECT" : "ONLINE", DataFile(database), DataFile(database) + ".ldf") + "\n");
+            }
+
+            server = Process.Start(new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServer.exe"), "EVVEVIK 10.50.1600.1 " + Folder)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            server.StandardOutput.ReadLine();
+        }
+
+        public string Folder { get; private set; }
+
+        public string DataFile(string database)
+        {
+            return Path.Combine(Folder, database + ".mdf");
+        }
+
+        public void Dispose()
+        {
+            server.Kill();
+            server.WaitForExit();
+            SqlConnection.ClearAllPools();
+            Directory.Delete(Folder, true);
+        }
+    }
+
+    [CollectionDefinition("SqlServer")]
+    public class SqlServerCollection : ICollectionFixture<SqlServerFixture>
+    {
+    }
+}
