@@ -1,14 +1,22 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.ServiceProcess;
 using Maintenance.Diagnostics.Application;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Maintenance.Tests
 {
     public class AppDiagnoserTests
     {
+        public AppDiagnoserTests()
+        {
+            TestRegistry.Use();
+        }
+
         [Fact]
         public void GetFileVersionReadsTheFileVersion()
         {
@@ -27,6 +35,54 @@ namespace Maintenance.Tests
 
             Assert.All(launchers, process => Assert.True(process.HasExited));
             Assert.Empty(Process.GetProcessesByName("Launcher"));
+        }
+
+        [Fact]
+        public void StartServiceLeavesARegisteredServiceRunning()
+        {
+            Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services\MixLogicAppServer").Close();
+
+            AppDiagnoser.StartService("MixLogicAppServer");
+
+            using (ServiceController service = new ServiceController("MixLogicAppServer"))
+            {
+                Assert.Equal(ServiceControllerStatus.Running, service.Status);
+            }
+            Assert.Throws<InvalidOperationException>(() => AppDiagnoser.StartService("NoSuchService"));
+        }
+
+        [Fact]
+        public void SetServiceAutoStartSetsTheStartTypeToAutomatic()
+        {
+            const string ServiceKey = @"SYSTEM\CurrentControlSet\Services\SQLBrowser";
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ServiceKey))
+            {
+                key.SetValue("Start", 4);
+            }
+
+            AppDiagnoser.SetServiceAutoStart("SQLBrowser");
+
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ServiceKey))
+            {
+                Assert.Equal(2, key.GetValue("Start"));
+                Assert.Equal(RegistryValueKind.DWord, key.GetValueKind("Start"));
+            }
+        }
+
+        [Fact]
+        public void UninstallRemovesAnInstalledProductOnly()
+        {
+            const string ProductKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{ColorManager}";
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ProductKey))
+            {
+                key.SetValue("DisplayName", "JaltaVan Automotive and Aerospace Coatings Color Manager");
+            }
+
+            AppUninstallResult result = new AppUninstall().Uninstall("JaltaVan Automotive and Aerospace Coatings Color Manager");
+
+            Assert.True(result.UninstallSuccess, result.Message);
+            Assert.Null(Registry.LocalMachine.OpenSubKey(ProductKey));
+            Assert.False(new AppUninstall().Uninstall("JaltaVan Automotive and Aerospace Coatings Color Manager").UninstallSuccess);
         }
 
         [Fact]
