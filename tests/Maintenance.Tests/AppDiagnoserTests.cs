@@ -86,6 +86,20 @@ namespace Maintenance.Tests
         }
 
         [Fact]
+        public void InstallRunsSetupWhichInstallsColorManager()
+        {
+            string programFiles = Path.Combine(Path.GetTempPath(), "maintenance-tests-programfiles");
+            Environment.SetEnvironmentVariable("ProgramFiles(x86)", programFiles);
+
+            AppInstallResult result = new AppInstall().Install("setup.exe");
+
+            Assert.Equal(0, result.ExitCode);
+            string launcher = Path.Combine(programFiles, @"JaltaVan\JaltaVan CR Color Manager\shared", "launcher.exe");
+            Assert.Equal(AppDiagnoser.GetFileVersion(Path.Combine(AppDiagnoser.ExecutingDir, "setup.exe")), AppDiagnoser.GetFileVersion(launcher));
+            Assert.True(new AppUninstall().Uninstall("JaltaVan Automotive and Aerospace Coatings Color Manager").UninstallSuccess);
+        }
+
+        [Fact]
         public void InstallOfAMissingInstallerFails()
         {
             AppInstallResult result = new AppInstall().Install("no-such-setup.exe");
