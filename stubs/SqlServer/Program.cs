@@ -1,5 +1,5 @@
 // Stand-in for Microsoft SQL Server: one named instance on this machine, for the repair kit's database jobs.
-// It answers the SQL Server Browser's instance lookup on UDP 127.0.0.1:1434 and TDS on a TCP port of 127.0.0.1,
+// It answers the SQL Server Browser's instance lookups on UDP 127.0.0.1:1434 and TDS on a TCP port of 127.0.0.1,
 // and runs only the statements that stubs/Smo and SqlDiagnoser send, over a plain text catalog of databases:
 // one line a database, its name, state, data file and log file separated by tabs.
 // Usage: mono SqlServer.exe INSTANCE VERSION [FOLDER]   (FOLDER holds catalog.txt; by default CommonApplicationData/MSSQL.INSTANCE)
@@ -61,7 +61,8 @@ namespace SqlServer
         }
 
         /// <summary>
-        /// SQL Server Browser: a request 0x04 with the instance name is answered 0x05, the length, and the instance's TCP port
+        /// SQL Server Browser: a request for this machine's instances (0x03) or for this one by name (0x04) is answered
+        /// 0x05, the length, and the instance's name, version and TCP port
         /// </summary>
         private static void AnswerBrowser(UdpClient browser, int port)
         {
@@ -69,7 +70,7 @@ namespace SqlServer
             {
                 IPEndPoint sender = null;
                 byte[] request = browser.Receive(ref sender);
-                if (request.Length < 2 || request[0] != 0x04 || !string.Equals(Encoding.ASCII.GetString(request, 1, request.Length - 1).TrimEnd('\0'), instance, StringComparison.OrdinalIgnoreCase))
+                if (request[0] != 0x03 && (request.Length < 2 || request[0] != 0x04 || !string.Equals(Encoding.ASCII.GetString(request, 1, request.Length - 1).TrimEnd('\0'), instance, StringComparison.OrdinalIgnoreCase)))
                 {
                     continue;
                 }

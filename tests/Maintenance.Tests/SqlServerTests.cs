@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
+using System.Linq;
+using System.ServiceProcess;
 using Maintenance.Diagnostics.SqlServer;
 using Xunit;
 
@@ -19,6 +22,18 @@ namespace Maintenance.Tests
         public void IsSqlVersionCorrectAcceptsTheServersVersion()
         {
             Assert.True(SqlDiagnoser.IsSqlVersionCorrect());
+        }
+
+        [Fact]
+        public void GetSqlInstancesStartsTheBrowserAndListsTheInstance()
+        {
+            DataTable instances = SqlDiagnoser.GetSqlInstances();
+
+            Assert.Equal("EVVEVIK", instances.Rows.Cast<DataRow>().Single()["InstanceName"]);
+            using (ServiceController browser = new ServiceController("SQLBrowser"))
+            {
+                Assert.Equal(ServiceControllerStatus.Running, browser.Status);
+            }
         }
 
         [Fact]
