@@ -37,17 +37,17 @@ namespace System.Management
             using (RegistryKey products = Registry.LocalMachine.OpenSubKey(ProductsKey))
             {
                 return (products == null ? new string[0] : products.GetSubKeyNames())
-                    .Where(product => IsNamed(products, product, name))
-                    .Select(product => new ManagementObject(ProductsKey + @"\" + product, name))
+                    .Select(product => new ManagementObject(ProductsKey + @"\" + product, DisplayName(products, product)))
+                    .Where(product => string.Equals(product["Name"] as string, name, StringComparison.OrdinalIgnoreCase))
                     .ToList();
             }
         }
 
-        private static bool IsNamed(RegistryKey products, string product, string name)
+        private static string DisplayName(RegistryKey products, string product)
         {
             using (RegistryKey key = products.OpenSubKey(product))
             {
-                return string.Equals(key.GetValue("DisplayName") as string, name, StringComparison.OrdinalIgnoreCase);
+                return key.GetValue("DisplayName") as string;
             }
         }
     }
