@@ -24,12 +24,14 @@ namespace SqlServer
         private static readonly object CatalogLock = new object();
         private static string instance;
         private static Version version;
+        private static byte[] versionBytes;
         private static string catalogPath;
 
         public static void Main(string[] args)
         {
             instance = args[0];
             version = new Version(args[1]);
+            versionBytes = new byte[] { (byte)version.Major, (byte)version.Minor, (byte)(version.Build >> 8), (byte)version.Build };
             string folder = args.Length > 2 ? args[2] : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "MSSQL." + instance);
             Directory.CreateDirectory(folder);
             catalogPath = Path.Combine(folder, "catalog.txt");
@@ -98,7 +100,8 @@ namespace SqlServer
                         {
                             case 0x12: // PRELOGIN: version, and encryption not supported
                                 writer.Write(new byte[] { 0x00, 0x00, 0x0B, 0x00, 0x06, 0x01, 0x00, 0x11, 0x00, 0x01, 0xFF });
-                                writer.Write(new byte[] { (byte)version.Major, (byte)version.Minor, (byte)(version.Build >> 8), (byte)version.Build, 0, 0, 0x02 });
+                                writer.Write(versionBytes);
+                                writer.Write(new byte[] { 0, 0, 0x02 });
                                 break;
                             case 0x10: // LOGIN7: any login is accepted
                                 Token(writer, 0xE3, body => { body.Write((byte)7); body.Write((byte)Collation.Length); body.Write(Collation); body.Write((byte)0); });
@@ -106,7 +109,7 @@ namespace SqlServer
                                 {
                                     body.Write(new byte[] { 0x01, 0x74, 0x00, 0x00, 0x04 });
                                     WriteBVarChar(body, "Microsoft SQL Server");
-                                    body.Write(new byte[] { (byte)version.Major, (byte)version.Minor, (byte)(version.Build >> 8), (byte)version.Build });
+                                    body.Write(versionBytes);
                                 });
                                 Done(writer, 0, 0);
                                 break;
