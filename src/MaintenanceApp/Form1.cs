@@ -216,7 +216,7 @@ namespace MaintenanceApp
             List<string> databases = SqlDiagnoser.GetSqlDatabases();
             foreach (string database in databases)
             {
-                DatabaseState state = SqlDiagnoser.GetSqlDatabaseStatus(database);
+                DatabaseState? state = SqlDiagnoser.GetSqlDatabaseStatus(database);
                 bw.ReportProgress(0, string.Format("Database {0} state is: {1}", database, state));
 
                 if (state == DatabaseState.SUSPECT)

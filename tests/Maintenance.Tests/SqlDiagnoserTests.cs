@@ -1,5 +1,6 @@
 using Maintenance.Diagnostics.SqlServer;
 using Microsoft.Win32;
+using System.Data.SqlClient;
 using Xunit;
 
 namespace Maintenance.Tests
@@ -22,9 +23,10 @@ namespace Maintenance.Tests
         }
 
         [Fact]
-        public void IsSqlVersionCorrectIsFalseWhenNoServerAnswers()
+        public void WhenNoServerAnswersTheVersionIsWrongAndTheStatusFails()
         {
             Assert.False(SqlDiagnoser.IsSqlVersionCorrect());
+            Assert.Throws<SqlException>(() => SqlDiagnoser.GetSqlDatabaseStatus("UserData"));
         }
     }
 }

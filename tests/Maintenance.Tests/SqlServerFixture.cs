@@ -8,7 +8,7 @@ namespace Maintenance.Tests
 {
     /// <summary>
     /// Runs the SQL Server stand-in (stubs/SqlServer) as instance EVVEVIK over a catalog of its own:
-    /// UserData, DataStore (SUSPECT) and AMOwnColorBank
+    /// UserData, DataStore (SUSPECT) and AMOwnColorBank (RECOVERY_PENDING)
     /// </summary>
     public class SqlServerFixture : IDisposable
     {
@@ -23,7 +23,7 @@ namespace Maintenance.Tests
             foreach (string database in new[] { "UserData", "DataStore", "AMOwnColorBank" })
             {
                 File.WriteAllText(DataFile(database), database + " data");
-                File.AppendAllText(Path.Combine(Folder, "catalog.txt"), string.Join("\t", database, database == "DataStore" ? "SUSPECT" : "ONLINE", DataFile(database), DataFile(database) + ".ldf") + "\n");
+                File.AppendAllText(Path.Combine(Folder, "catalog.txt"), string.Join("\t", database, database == "DataStore" ? "SUSPECT" : database == "AMOwnColorBank" ? "RECOVERY_PENDING" : "ONLINE", DataFile(database), DataFile(database) + ".ldf") + "\n");
             }
 
             server = Process.Start(new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServer.exe"), "EVVEVIK 10.50.1600.1 " + Folder)

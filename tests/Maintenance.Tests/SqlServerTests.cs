@@ -42,6 +42,8 @@ namespace Maintenance.Tests
             Assert.Subset(new HashSet<string>(SqlDiagnoser.GetSqlDatabases()), new HashSet<string> { "UserData", "DataStore", "AMOwnColorBank" });
             Assert.Equal(DatabaseState.ONLINE, SqlDiagnoser.GetSqlDatabaseStatus("UserData"));
             Assert.Equal(DatabaseState.SUSPECT, SqlDiagnoser.GetSqlDatabaseStatus("DataStore"));
+            Assert.Equal(DatabaseState.RECOVERY_PENDING, SqlDiagnoser.GetSqlDatabaseStatus("AMOwnColorBank"));
+            Assert.Null(SqlDiagnoser.GetSqlDatabaseStatus("NoSuchDatabase"));
         }
 
         [Fact]

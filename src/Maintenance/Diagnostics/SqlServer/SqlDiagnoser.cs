@@ -40,9 +40,9 @@ namespace Maintenance.Diagnostics.SqlServer
             return databaseList;
         }
 
-        public static DatabaseState GetSqlDatabaseStatus(string sqlDatabase)
+        public static DatabaseState? GetSqlDatabaseStatus(string sqlDatabase)
         {
-            DatabaseState dbStatus = DatabaseState.ONLINE;
+            DatabaseState? dbStatus = null;
             using (SqlConnection sqlConnection = new SqlConnection(
                     "Data Source=.\\EVVEVIK;User Id=sa;Password=<password>"))
             {
@@ -55,7 +55,7 @@ namespace Maintenance.Diagnostics.SqlServer
 
                     if (dataReader.HasRows)
                     {
-                        while (dataReader.Read())
+                        while (dataReader.Read() && !dataReader.IsDBNull(0))
                         {
                             string status = dataReader.GetString(0);
                             dbStatus = (DatabaseState)Enum.Parse(typeof(DatabaseState), status);
@@ -65,6 +65,7 @@ namespace Maintenance.Diagnostics.SqlServer
                 catch (SqlException ex)
                 {
                     Console.WriteLine(ex);
+                    throw;
                 }
                 finally
                 {
@@ -107,7 +108,7 @@ namespace Maintenance.Diagnostics.SqlServer
         OFFLINE,
         RESTORING,
         RECOVERING,
-        RECOVERYPPENDING,
+        RECOVERY_PENDING,
         SUSPECT,
         EMERGENCY
     }
