@@ -1,6 +1,7 @@
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
 using System;
+using System.Configuration;
 using System.Data.SqlClient;
 using System.IO;
 
@@ -58,7 +59,7 @@ namespace Maintenance.Diagnostics.SqlServer
 
         private bool EstablishServerConnection()
         {
-            connection = new ServerConnection(new SqlConnection("Data Source=.\\EVVEVIK;User Id=sa;Password=<password>"));
+            connection = new ServerConnection(new SqlConnection(ConfigurationManager.ConnectionStrings["SqlServer"].ConnectionString));
             try
             {
                 server = new Server(connection);

@@ -4,6 +4,7 @@ using Microsoft.SqlServer.Management.Smo;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Data.Sql;
 using System.Data.SqlClient;
@@ -32,7 +33,7 @@ namespace Maintenance.Diagnostics.SqlServer
             List<string> databaseList = new List<string>();
 
             using (SqlConnection connection = new SqlConnection(
-                        "Data Source=.\\EVVEVIK;User Id=sa;Password=<password>"))
+                        ConfigurationManager.ConnectionStrings["SqlServer"].ConnectionString))
             {
                 Server server = new Server(new ServerConnection(connection));
                 databaseList.AddRange(server.Databases.Cast<Database>().Select(d => d.Name).ToArray());
@@ -44,7 +45,7 @@ namespace Maintenance.Diagnostics.SqlServer
         {
             DatabaseState? dbStatus = null;
             using (SqlConnection sqlConnection = new SqlConnection(
-                    "Data Source=.\\EVVEVIK;User Id=sa;Password=<password>"))
+                    ConfigurationManager.ConnectionStrings["SqlServer"].ConnectionString))
             {
                 SqlCommand sqlCommand = new SqlCommand("SELECT DATABASEPROPERTYEX (@databaseName, N'STATUS') AS N'Status'", sqlConnection);
                 sqlCommand.Parameters.AddWithValue("@databaseName", (object)sqlDatabase ?? DBNull.Value);
@@ -87,7 +88,7 @@ namespace Maintenance.Diagnostics.SqlServer
             try
             {
                 using (SqlConnection connection = new SqlConnection(
-                        "Data Source=.\\EVVEVIK;User Id=sa;Password=<password>"))
+                        ConfigurationManager.ConnectionStrings["SqlServer"].ConnectionString))
                 {
                     Server server = new Server(new ServerConnection(connection));
                     Version mssqlserverVersion = server.Information.Version;
