@@ -59,13 +59,13 @@ namespace MaintenanceApp
 
             // determine current settings before the installation of Color Manager. Otherwise we do not know what the settings were
             ApplicationSettings currentSettings = DetermineCurrentSettings();
-            bool encounteredException;
+            bool proceed;
 
             // check if databases are already in suspected status
             if (CheckAllDatabases())
             {
-                encounteredException = Show4ThLineMessage("One of the database is in suspect state. Please contact 4th line support for assistance. Proceed?");
-                if (!encounteredException)
+                proceed = Show4ThLineMessage("One of the database is in suspect state. Please contact 4th line support for assistance. Proceed?");
+                if (!proceed)
                 {
                     return;
                 }
@@ -74,8 +74,8 @@ namespace MaintenanceApp
             // backup databases
             if (!this.BackupDatabases())
             {
-                encounteredException = Show4ThLineMessage("Backup databases failed. Please contact 4th line support for assistance. Proceed?");
-                if (!encounteredException)
+                proceed = Show4ThLineMessage("Backup databases failed. Please contact 4th line support for assistance. Proceed?");
+                if (!proceed)
                 {
                     return;
                 }
@@ -84,8 +84,8 @@ namespace MaintenanceApp
             // uninstall
             if (!UninstallApplication())
             {
-                encounteredException = Show4ThLineMessage("Uninstalling Color Manager failed. Please contact 4th line support for assistance. Proceed?");
-                if (!encounteredException)
+                proceed = Show4ThLineMessage("Uninstalling Color Manager failed. Please contact 4th line support for assistance. Proceed?");
+                if (!proceed)
                 {
                     return;
                 }
@@ -94,8 +94,8 @@ namespace MaintenanceApp
             // install
             if (!InstallApplication())
             {
-                encounteredException = Show4ThLineMessage("Installing Color Manager failed. Please contact 4th line support for assistance. Proceed?");
-                if (!encounteredException)
+                proceed = Show4ThLineMessage("Installing Color Manager failed. Please contact 4th line support for assistance. Proceed?");
+                if (!proceed)
                 {
                     return;
                 }
@@ -104,8 +104,8 @@ namespace MaintenanceApp
             // restore databases
             if (!this.RestoreDatabases())
             {
-                encounteredException = Show4ThLineMessage("Restoreing databases failed. Please contact 4th line support for assistance. Proceed?");
-                if (!encounteredException)
+                proceed = Show4ThLineMessage("Restoreing databases failed. Please contact 4th line support for assistance. Proceed?");
+                if (!proceed)
                 {
                     return;
                 }
@@ -212,7 +212,7 @@ namespace MaintenanceApp
 
         private static bool CheckAllDatabases()
         {
-            bool encounteredException = false;
+            bool suspectFound = false;
             List<string> databases = SqlDiagnoser.GetSqlDatabases();
             foreach (string database in databases)
             {
@@ -221,13 +221,13 @@ namespace MaintenanceApp
 
                 if (state == DatabaseState.SUSPECT)
                 {
-                    encounteredException = true;
+                    suspectFound = true;
                     break;
                 }
             }
 
             bw.ReportProgress(0, string.Empty);
-            return encounteredException;
+            return suspectFound;
         }
 
         private static bool InstallApplication()
