@@ -48,10 +48,10 @@ namespace MaintenanceApp
         }
 
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
-        private static extern IntPtr GetSystemMenu(IntPtr HWNDValue, bool Revert);
+        private static extern IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert);
 
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
-        private static extern int EnableMenuItem(IntPtr tMenu, int targetItem, int targetStatus);
+        private static extern int EnableMenuItem(IntPtr hMenu, int uIDEnableItem, int uEnable);
 
         private void DoWork(object sender, DoWorkEventArgs e)
         {
