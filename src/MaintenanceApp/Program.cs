@@ -13,7 +13,7 @@ namespace MaintenanceApp
     static class Program
     {
         /// <summary>
-        /// Prevents multipe instances of the app from running
+        /// Prevents multiple instances of the app from running
         /// </summary>
         private static readonly Mutex mutex = new Mutex(true, AppDomain.CurrentDomain.FriendlyName);
 
@@ -58,8 +58,8 @@ namespace MaintenanceApp
             }
 
             // check if running as administrator
-            WindowsPrincipal pricipal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
-            bool hasAdministrativeRight = pricipal.IsInRole(WindowsBuiltInRole.Administrator);
+            WindowsPrincipal principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+            bool hasAdministrativeRight = principal.IsInRole(WindowsBuiltInRole.Administrator);
             if (!hasAdministrativeRight)
             {
                 MessageBox.Show(Properties.Resources.AdminRightsRequired, Properties.Resources.DialogErrorCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
