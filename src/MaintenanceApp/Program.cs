@@ -98,8 +98,7 @@ namespace MaintenanceApp
         /// <returns>True if all is ok.</returns>
         private static bool SystemOk()
         {
-            bool sqlInstalled = SqlDiagnoser.IsSqlInstalled();
-            if (!sqlInstalled)
+            if (!SqlDiagnoser.IsSqlInstalled())
             {
                 MessageBox.Show(Properties.Resources.SqlNotInstalled, Properties.Resources.DialogErrorCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;

@@ -21,11 +21,7 @@ namespace Maintenance.Diagnostics.SqlServer
 
             AppDiagnoser.StartService("SQLBrowser");
 
-            SqlDataSourceEnumerator instance = SqlDataSourceEnumerator.Instance;
-
-            DataTable dataSources = instance.GetDataSources();
-
-            return dataSources;
+            return SqlDataSourceEnumerator.Instance.GetDataSources();
         }
 
         public static List<string> GetSqlDatabases()
@@ -36,7 +32,7 @@ namespace Maintenance.Diagnostics.SqlServer
                         ConfigurationManager.ConnectionStrings["SqlServer"].ConnectionString))
             {
                 Server server = new Server(new ServerConnection(connection));
-                databaseList.AddRange(server.Databases.Cast<Database>().Select(d => d.Name).ToArray());
+                databaseList.AddRange(server.Databases.Cast<Database>().Select(d => d.Name));
             }
             return databaseList;
         }

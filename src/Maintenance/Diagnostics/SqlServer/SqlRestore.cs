@@ -43,7 +43,7 @@ namespace Maintenance.Diagnostics.SqlServer
             if (!File.Exists(bakFile))
             {
                 result.RestoreSuccess = true;
-                result.Message = string.Format("Restore could not be done because there is no backup file present");
+                result.Message = "Restore could not be done because there is no backup file present";
                 return result;
             }
 
