@@ -1,4 +1,4 @@
-// Stand-in for Microsoft SQL Server: one named instance on this machine, for the repair kit's database jobs.
+// Stand-in for Microsoft SQL Server: one named instance on this machine, for the repair kit's database checks, backups and restores.
 // It answers the SQL Server Browser's instance lookups on UDP 127.0.0.1:1434 and TDS on a TCP port of 127.0.0.1,
 // and runs only the statements that stubs/Smo and SqlDiagnoser send, over a plain text catalog of databases:
 // one line a database, its name, state, data file and log file separated by tabs.
