@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
@@ -20,10 +21,11 @@ namespace Maintenance.Tests
             SqlConnection.ClearAllPools();
             Folder = Path.Combine(Path.GetTempPath(), "maintenance-tests-sql-" + Guid.NewGuid());
             Directory.CreateDirectory(Folder);
-            foreach (string database in new[] { "UserData", "DataStore", "AMOwnColorBank" })
+            Dictionary<string, string> states = new Dictionary<string, string> { { "UserData", "ONLINE" }, { "DataStore", "SUSPECT" }, { "AMOwnColorBank", "RECOVERY_PENDING" } };
+            foreach (string database in states.Keys)
             {
                 File.WriteAllText(DataFile(database), database + " data");
-                File.AppendAllText(Path.Combine(Folder, "catalog.txt"), string.Join("\t", database, database == "DataStore" ? "SUSPECT" : database == "AMOwnColorBank" ? "RECOVERY_PENDING" : "ONLINE", DataFile(database), DataFile(database) + ".ldf") + "\n");
+                File.AppendAllText(Path.Combine(Folder, "catalog.txt"), string.Join("\t", database, states[database], DataFile(database), DataFile(database) + ".ldf") + "\n");
             }
 
             server = Process.Start(new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServer.exe"), "EVVEVIK 10.50.1600.1 " + Folder)
